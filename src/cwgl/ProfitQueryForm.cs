@@ -269,7 +269,7 @@ namespace lag.torberex.cwgl
 			int intday=datetimein.Day;
 			// Defaults the start date to the first of the current month: on the 17th,
 			// AddDays(1-17) steps back 16 days.
-			dt_start.Text =datetimein.AddDays(1-intday).ToString();
+			dt_start.Text =datetimein.AddDays(1-intday).ToShortDateString();
 		}
 		//抓取文本框内容，用于查询wherestr
 		private void button1_Click(object sender, System.EventArgs e)
