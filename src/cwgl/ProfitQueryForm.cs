@@ -323,7 +323,7 @@ namespace lag.torberex.cwgl
 				// Appended to, not rebuilt, so strwhere must still hold only the Load prefix. A
 				// blank code or document number matches any non-null value through the '%'
 				// wildcards.
-				strwhere=strwhere+" 产品编码 like '%'+@bm+'%'  and 单据号 like '%'+@djid+'%' and 日期 between @start and  @end and 成本价 >=@cbjstart and 成本价 <= @cbjend and 零售价 >=@lsjstart and 零售价 <= @lsjend";
+				strwhere=strwhere+" 产品编码 like '%'+@bm+'%'  and 单据号 like '%'+@djid+'%' and 日期 between @start and  @end and 成本价 >=@cbjstart and 成本价 <= @cbjend and 零售价 >=@lsjstart and 零售价 <= @lsjend ";
 				// Every value, dates and prices included, is sent as the box text, so the server
 				// does the conversion.
 				sqlparams=new SqlParameter[]
