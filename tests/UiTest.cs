@@ -81,6 +81,13 @@ namespace lag.torberex.Tests
 			Pump();
 		}
 
+		/// <summary>Raises a control's event as the mouse would, e.g. "OnDoubleClick".</summary>
+		protected static void Raise(Control c, string method)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+			Pump();
+		}
+
 		protected static void Pump()
 		{
 			for (int i = 0; i < 10; i++)

@@ -1,22 +1,26 @@
 using System;
-using System.Windows.Forms;
+using System.Data;
 
 namespace lag.torberex.cggl
 {
 	/// <summary>
-	/// Entry form of one bill.
+	/// 采购单: a purchase bill in PurchaseMaster with its lines in PurchaseDetail.
 	/// </summary>
-	public class PurchaseEntryForm : System.Windows.Forms.Form
+	public class PurchaseEntryForm : lag.torberex.pub.BillEntryForm
 	{
-		public static System.Data.DataRow dr;
-		public System.Windows.Forms.DateTimePicker tddate=new DateTimePicker();
+		/// <summary>
+		/// The product that Fmproductserch hands back for StrType "cggl".
+		/// </summary>
+		public static DataRow dr;
 
-		public PurchaseEntryForm(int id,string mode)
+		public PurchaseEntryForm(int id,string mode) : base("PurchaseMaster","PurchaseDetail","cggl",id,mode)
 		{
+			this.Text="采购单";
 		}
 
-		public void loadend()
+		protected override DataRow Picked
 		{
+			get {return dr;}
 		}
 	}
 }

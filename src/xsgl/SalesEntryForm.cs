@@ -1,22 +1,26 @@
 using System;
-using System.Windows.Forms;
+using System.Data;
 
 namespace lag.torberex.xsgl
 {
 	/// <summary>
-	/// Entry form of one bill.
+	/// 销售单: a sales bill in SellMaster with its lines in SellDetail.
 	/// </summary>
-	public class SalesEntryForm : System.Windows.Forms.Form
+	public class SalesEntryForm : lag.torberex.pub.BillEntryForm
 	{
-		public static System.Data.DataRow dr;
-		public System.Windows.Forms.DateTimePicker tddate=new DateTimePicker();
+		/// <summary>
+		/// The product that Fmproductserch hands back for StrType "xsgl".
+		/// </summary>
+		public static DataRow dr;
 
-		public SalesEntryForm(int id,string mode)
+		public SalesEntryForm(int id,string mode) : base("SellMaster","SellDetail","xsgl",id,mode)
 		{
+			this.Text="销售单";
 		}
 
-		public void loadend()
+		protected override DataRow Picked
 		{
+			get {return dr;}
 		}
 	}
 }

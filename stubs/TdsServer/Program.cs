@@ -236,7 +236,7 @@ class Column
 		(type, length) = clr == typeof(int) ? ((byte)0x26, (byte)4) : clr == typeof(long) ? ((byte)0x26, (byte)8)
 			: clr == typeof(short) ? ((byte)0x26, (byte)2) : clr == typeof(bool) ? ((byte)0x68, (byte)1)
 			: clr == typeof(double) ? ((byte)0x6D, (byte)8) : clr == typeof(float) ? ((byte)0x6D, (byte)4)
-			: clr == typeof(decimal) ? ((byte)0x6C, (byte)17) : clr == typeof(DateTime) ? ((byte)0x6F, (byte)8)
+			: clr == typeof(decimal) ? ((byte)0x6C, (byte)17) : clr == typeof(DateTime) || clr == typeof(DateOnly) ? ((byte)0x6F, (byte)8)
 			: ((byte)0xE7, (byte)0);
 		if (type == 0x6C)
 			scale = rows.Select(r => r[index]).OfType<decimal>().Select(d => d.Scale).DefaultIfEmpty((byte)0).Max();
@@ -284,6 +284,8 @@ class Column
 			return;
 		}
 		w.Byte(length);
+		if (value is DateOnly day)
+			value = day.ToDateTime(TimeOnly.MinValue);
 		switch (value)
 		{
 			case decimal d:
