@@ -55,6 +55,16 @@ namespace lag.torberex.cwgl
             }
         }
 
+        SqlParameter[] queryParams;
+        /// <summary>
+        /// The values of Strselect's parameters, set by the filter dialog with it.
+        /// </summary>
+        internal SqlParameter[] QueryParams
+        {
+            get{return queryParams;}
+            set{queryParams=value;}
+        }
+
 		/// <summary>
 		/// 清理所有正在使用的资源。
 		/// </summary>
@@ -200,8 +210,10 @@ namespace lag.torberex.cwgl
                 // Fill adds rows to an existing table, so the old result is cleared first to keep
                 // rows from showing twice.
                 ds.Clear();
-                // The adapter and its connection are reused; only the query text changes.
+                // The adapter and its connection are reused; only the query text and its parameters change.
                 da.SelectCommand.CommandText=strselect;
+                da.SelectCommand.Parameters.Clear();
+                da.SelectCommand.Parameters.AddRange(queryParams);
                 try{
                     da.Fill(ds,"tjd");
                     dg.DataSource =ds.Tables["tjd"];
