@@ -29,7 +29,8 @@ psql -h localhost -U torberex -d torberex -qAtc "select to_regclass('product')" 
 	psql -h localhost -U torberex -d torberex -q -v ON_ERROR_STOP=1 -f db/schema.sql
 
 dotnet build stubs/TdsServer/TdsServer.csproj -c Release -v q -nologo
-dotnet build tests/Torberex.Tests.csproj -c Release -v q -nologo
+# The test project builds the program with it.
+if [ "${1:-}" = test ]; then dotnet build tests/Torberex.Tests.csproj -c Release -v q -nologo; else dotnet build src/Torberex.csproj -c Release -v q -nologo; fi
 
 # The SQL Server stand-in, on the port that App.config names.
 if ! (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null; then
