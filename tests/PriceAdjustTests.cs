@@ -8,18 +8,35 @@ namespace lag.torberex.Tests
 {
 	public class PriceAdjustTests : UiTest
 	{
+		/// <summary>
+		/// The grid's table; where it has rows, the grid is focused as a click does and gives the
+		/// bounds of the last row's cell: both throw where the grid has not taken the table's rows.
+		/// </summary>
+		static DataTable Shown(Form form)
+		{
+			var dg = Get<DataGrid>(form, "dg");
+			var table = (DataTable)dg.DataSource;
+			if (table.Rows.Count > 0)
+			{
+				dg.Focus();
+				Pump();
+				dg.GetCellBounds(table.Rows.Count - 1, 0);
+			}
+			return table;
+		}
+
 		static string[] Codes(Form list)
 		{
-			return ((DataTable)Get<DataGrid>(list, "dg").DataSource).Rows.Cast<DataRow>().Select(r => (string)r["编码"]).ToArray();
+			return Shown(list).Rows.Cast<DataRow>().Select(r => (string)r["编码"]).ToArray();
 		}
 
 		[Fact]
 		public void FilterThenShowAll()
 		{
+			var list = Menu("商品调价");
+			Assert.Empty(Codes(list));
 			Sql("insert into tjd(编码,原采购价,现采购价,库存数量,调价盈亏,日期) values " +
 				"('A100',10,12,40,80,'2026-12-05'), ('B200',20,22,5,10,'2026-12-06'), ('A100',9,10,40,40,'2026-11-01')");
-			var list = Menu("商品调价");
-			Assert.Equal(3, Codes(list).Length);
 			Answer(f =>
 			{
 				Get<TextBox>(f, "tb_bm").Text = "A1";
@@ -29,22 +46,25 @@ namespace lag.torberex.Tests
 			});
 			Click(list, "bt_find");
 			Assert.Equal(new[] { "A100" }, Codes(list));
-			Assert.Equal(12m, ((DataTable)Get<DataGrid>(list, "dg").DataSource).Rows[0]["现采购价"]);
+			Assert.Equal(12m, Shown(list).Rows[0]["现采购价"]);
 
 			Click(list, "button1");
 			Assert.Equal(3, Codes(list).Length);
 			Assert.Empty(messages);
 		}
 
-		/// <summary>Opens 调价单 from 商品调价 and finds A100, whose stock rows sum to 40.</summary>
+		/// <summary>Opens 调价单 from 商品调价 on an empty tjd, finds nothing, then A100, whose stock rows sum to 40.</summary>
 		Form Adjustment(out Form list)
 		{
 			Sql("insert into productstock(产品编码,库存数量) values ('A100',10), ('A100',30), ('B200',7)");
 			list = Menu("商品调价");
 			Click(list, "bt_add");
 			var edit = main.ActiveMdiChild;
+			Get<TextBox>(edit, "tb_bm").Text = "Z9";
+			Click(edit, "bt_ser");
 			Get<TextBox>(edit, "tb_bm").Text = "A1";
 			Click(edit, "bt_ser");
+			Assert.Equal("A100", Shown(edit).Rows[0]["编码"]);
 			Assert.Equal("10.00", Get<TextBox>(edit, "tb_cgj1").Text);
 			Assert.Equal("40", Get<TextBox>(edit, "tb_kc").Text);
 			return edit;

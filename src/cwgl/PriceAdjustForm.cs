@@ -191,6 +191,7 @@ namespace lag.torberex.cwgl
             try
             {
                 da.Fill(ds,"tjd");
+                dg.DataSource=null;
                 dg.DataSource= ds.Tables["tjd"];
             }
             catch(Exception en4)
@@ -216,6 +217,7 @@ namespace lag.torberex.cwgl
                 da.SelectCommand.Parameters.AddRange(queryParams);
                 try{
                     da.Fill(ds,"tjd");
+                    dg.DataSource=null;
                     dg.DataSource =ds.Tables["tjd"];
                 }
                 catch(Exception em)

@@ -293,6 +293,7 @@ namespace lag.torberex.cwgl
             da=new SqlDataAdapter(strselect,conn);
             da.SelectCommand.Parameters.AddWithValue("@bm",tb_bm.Text);
             da.Fill(ds,"table");
+            dg.DataSource=null;
             dg.DataSource= ds.Tables["table"];
             bm=this.BindingContext[ds.Tables["table"]];
             bm.PositionChanged +=new EventHandler(bm_PositionChanged);
