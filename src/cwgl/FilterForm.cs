@@ -58,99 +58,100 @@ namespace lag.torberex.cwgl
 		/// </summary>
 		private void InitializeComponent()
 		{
-			label1 = new Label();
-			label2 = new Label();
-			label3 = new Label();
-			tb_bm = new TextBox();
-			dt_start = new DateTimePicker();
-			dt_end = new DateTimePicker();
-			button1 = new Button();
-			button2 = new Button();
-			SuspendLayout();
+			this.label1 = new System.Windows.Forms.Label();
+			this.label2 = new System.Windows.Forms.Label();
+			this.label3 = new System.Windows.Forms.Label();
+			this.tb_bm = new System.Windows.Forms.TextBox();
+			this.dt_start = new System.Windows.Forms.DateTimePicker();
+			this.dt_end = new System.Windows.Forms.DateTimePicker();
+			this.button1 = new System.Windows.Forms.Button();
+			this.button2 = new System.Windows.Forms.Button();
+			this.SuspendLayout();
 			// 
 			// label1
 			// 
-			label1.Location = new System.Drawing.Point(16, 40);
-			label1.Name = "label1";
-			label1.Size = new System.Drawing.Size(72, 23);
-			label1.TabIndex = 0;
-			label1.Text = "商品编码：";
+			this.label1.Location = new System.Drawing.Point(16, 40);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(72, 23);
+			this.label1.TabIndex = 0;
+			this.label1.Text = "商品编码：";
 			// 
 			// label2
 			// 
-			label2.Location = new System.Drawing.Point(16, 80);
-			label2.Name = "label2";
-			label2.Size = new System.Drawing.Size(72, 23);
-			label2.TabIndex = 1;
-			label2.Text = "起至日期：";
+			this.label2.Location = new System.Drawing.Point(16, 80);
+			this.label2.Name = "label2";
+			this.label2.Size = new System.Drawing.Size(72, 23);
+			this.label2.TabIndex = 1;
+			this.label2.Text = "起至日期：";
 			// 
 			// label3
 			// 
-			label3.Location = new System.Drawing.Point(184, 80);
-			label3.Name = "label3";
-			label3.Size = new System.Drawing.Size(24, 23);
-			label3.TabIndex = 2;
-			label3.Text = "至：";
+			this.label3.Location = new System.Drawing.Point(184, 80);
+			this.label3.Name = "label3";
+			this.label3.Size = new System.Drawing.Size(24, 23);
+			this.label3.TabIndex = 2;
+			this.label3.Text = "至：";
 			// 
 			// tb_bm
 			// 
-			tb_bm.Location = new System.Drawing.Point(88, 32);
-			tb_bm.MaxLength = 12;
-			tb_bm.Name = "tb_bm";
-			tb_bm.TabIndex = 3;
-			tb_bm.Text = "";
+			this.tb_bm.Location = new System.Drawing.Point(88, 32);
+			this.tb_bm.MaxLength = 12;
+			this.tb_bm.Name = "tb_bm";
+			this.tb_bm.TabIndex = 3;
+			this.tb_bm.Text = "";
 			// 
 			// dt_start
 			// 
-			dt_start.Format = DateTimePickerFormat.Short;
-			dt_start.Location = new System.Drawing.Point(88, 72);
-			dt_start.Name = "dt_start";
-			dt_start.Size = new System.Drawing.Size(88, 21);
-			dt_start.TabIndex = 4;
+			this.dt_start.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+			this.dt_start.Location = new System.Drawing.Point(88, 72);
+			this.dt_start.Name = "dt_start";
+			this.dt_start.Size = new System.Drawing.Size(88, 21);
+			this.dt_start.TabIndex = 4;
 			// 
 			// dt_end
 			// 
-			dt_end.Format = DateTimePickerFormat.Short;
-			dt_end.Location = new System.Drawing.Point(208, 72);
-			dt_end.Name = "dt_end";
-			dt_end.Size = new System.Drawing.Size(96, 21);
-			dt_end.TabIndex = 5;
+			this.dt_end.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+			this.dt_end.Location = new System.Drawing.Point(208, 72);
+			this.dt_end.Name = "dt_end";
+			this.dt_end.Size = new System.Drawing.Size(96, 21);
+			this.dt_end.TabIndex = 5;
 			// 
 			// button1
 			// 
-			button1.Location = new System.Drawing.Point(72, 128);
-			button1.Name = "button1";
-			button1.TabIndex = 6;
-			button1.Text = "确定";
-			button1.Click += new System.EventHandler(button1_Click);
+			this.button1.Location = new System.Drawing.Point(72, 128);
+			this.button1.Name = "button1";
+			this.button1.TabIndex = 6;
+			this.button1.Text = "确定";
+			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// button2
 			// 
-			button2.DialogResult = DialogResult.Cancel;
-			button2.Location = new System.Drawing.Point(184, 128);
-			button2.Name = "button2";
-			button2.TabIndex = 7;
-			button2.Text = "取消";
+			this.button2.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.button2.Location = new System.Drawing.Point(184, 128);
+			this.button2.Name = "button2";
+			this.button2.TabIndex = 7;
+			this.button2.Text = "取消";
 			// 
 			// FilterForm
 			// 
-			AcceptButton = button1;
-			AutoScaleBaseSize = new System.Drawing.Size(6, 14);
-			CancelButton = button2;
-			ClientSize = new System.Drawing.Size(328, 176);
-			Controls.Add(button2);
-			Controls.Add(button1);
-			Controls.Add(dt_end);
-			Controls.Add(dt_start);
-			Controls.Add(tb_bm);
-			Controls.Add(label3);
-			Controls.Add(label2);
-			Controls.Add(label1);
-			Name = "FilterForm";
-			StartPosition = FormStartPosition.CenterParent;
-			Text = "过滤";
-			Load += new EventHandler(FilterForm_Load);
-			ResumeLayout(false);
+			this.AcceptButton = this.button1;
+			this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
+			this.CancelButton = this.button2;
+			this.ClientSize = new System.Drawing.Size(328, 176);
+			this.Controls.Add(this.button2);
+			this.Controls.Add(this.button1);
+			this.Controls.Add(this.dt_end);
+			this.Controls.Add(this.dt_start);
+			this.Controls.Add(this.tb_bm);
+			this.Controls.Add(this.label3);
+			this.Controls.Add(this.label2);
+			this.Controls.Add(this.label1);
+			this.Name = "FilterForm";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Text = "过滤";
+			this.Load += new System.EventHandler(this.FilterForm_Load);
+			this.ResumeLayout(false);
+
 		}
 		#endregion
 
