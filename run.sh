@@ -17,7 +17,9 @@ if [ ${#need[@]} -gt 0 ]; then
 	root env DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
 fi
 
-# PostgreSQL, with the database and its schema where missing.
+# PostgreSQL, with the database and its schema where missing. A socket lock that a
+# postmaster no longer running left behind (as in a machine image) would stop the start.
+aspg psql -qAtc 'select 1' >/dev/null 2>&1 || root rm -f /var/run/postgresql/.s.PGSQL.*.lock
 root service postgresql start
 until aspg psql -qAtc 'select 1' >/dev/null 2>&1; do sleep 1; done
 aspg psql -qAtc "select 1 from pg_roles where rolname='torberex'" | grep -q 1 ||
