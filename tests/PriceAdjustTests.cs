@@ -11,6 +11,8 @@ namespace lag.torberex.Tests
 		/// <summary>
 		/// The grid's table; where it has rows, the grid is focused as a click does and gives the
 		/// bounds of the last row's cell: both throw where the grid has not taken the table's rows.
+		/// Then the last row is clicked: the grid's current row and the form's position in the
+		/// table must follow.
 		/// </summary>
 		static DataTable Shown(Form form)
 		{
@@ -18,9 +20,14 @@ namespace lag.torberex.Tests
 			var table = (DataTable)dg.DataSource;
 			if (table.Rows.Count > 0)
 			{
+				int last = table.Rows.Count - 1;
 				dg.Focus();
 				Pump();
-				dg.GetCellBounds(table.Rows.Count - 1, 0);
+				dg.GetCellBounds(last, 0);
+				dg.CurrentCell = new DataGridCell(last, 0);
+				Pump();
+				Assert.Equal(last, dg.CurrentRowIndex);
+				Assert.Equal(last, form.BindingContext[table].Position);
 			}
 			return table;
 		}
@@ -53,8 +60,11 @@ namespace lag.torberex.Tests
 			Assert.Empty(messages);
 		}
 
-		/// <summary>Opens 调价单 from 商品调价 on an empty tjd, finds nothing, then A100, whose stock rows sum to 40.</summary>
-		Form Adjustment(out Form list)
+		/// <summary>
+		/// Opens 调价单 from 商品调价 on an empty tjd, finds nothing, then both products (A100's stock
+		/// rows sum to 40, B200 has 7) and clicks the second one; gives its code.
+		/// </summary>
+		Form Adjustment(out Form list, out string code)
 		{
 			Sql("insert into productstock(产品编码,库存数量) values ('A100',10), ('A100',30), ('B200',7)");
 			list = Menu("商品调价");
@@ -62,11 +72,14 @@ namespace lag.torberex.Tests
 			var edit = main.ActiveMdiChild;
 			Get<TextBox>(edit, "tb_bm").Text = "Z9";
 			Click(edit, "bt_ser");
-			Get<TextBox>(edit, "tb_bm").Text = "A1";
+			Get<TextBox>(edit, "tb_bm").Text = "0";
 			Click(edit, "bt_ser");
-			Assert.Equal("A100", Shown(edit).Rows[0]["编码"]);
-			Assert.Equal("10.00", Get<TextBox>(edit, "tb_cgj1").Text);
-			Assert.Equal("40", Get<TextBox>(edit, "tb_kc").Text);
+			var table = Shown(edit);
+			Assert.Equal(2, table.Rows.Count);
+			code = (string)table.Rows[1]["编码"];
+			Assert.Equal(code, Get<TextBox>(edit, "tb_bm2").Text);
+			Assert.Equal(code == "A100" ? "10.00" : "20.00", Get<TextBox>(edit, "tb_cgj1").Text);
+			Assert.Equal(code == "A100" ? "40" : "7", Get<TextBox>(edit, "tb_kc").Text);
 			return edit;
 		}
 
@@ -74,29 +87,31 @@ namespace lag.torberex.Tests
 		public void AdjustmentIsSavedAndSetsTheCostPrice()
 		{
 			Form list;
-			var edit = Adjustment(out list);
+			string code;
+			var edit = Adjustment(out list, out code);
 			Get<TextBox>(edit, "tb_cgj2").Text = "12.5";
-			Assert.Equal("100", Get<TextBox>(edit, "tb_tjyk").Text);
+			Assert.Equal(code == "A100" ? "100" : "-52.5", Get<TextBox>(edit, "tb_tjyk").Text);
 			Click(edit, "bt_save");
 
 			Assert.Equal(new[] { "调价单已成功提交。" }, messages);
-			Assert.Equal("A100 10.00 12.50 40 100.00", Sql("select 编码||' '||原采购价||' '||现采购价||' '||库存数量||' '||调价盈亏 from tjd where 日期=current_date"));
-			Assert.Equal(12.5m, Sql("select 成本价 from product where 编码='A100'"));
+			Assert.Equal(code == "A100" ? "A100 10.00 12.50 40 100.00" : "B200 20.00 12.50 7 -52.50",
+				Sql("select 编码||' '||原采购价||' '||现采购价||' '||库存数量||' '||调价盈亏 from tjd where 日期=current_date"));
+			Assert.Equal(12.5m, Sql("select 成本价 from product where 编码=@p0", code));
 			Click(list, "button1");
-			Assert.Equal(new[] { "A100" }, Codes(list));
+			Assert.Equal(new[] { code }, Codes(list));
 		}
 
 		[Fact]
 		public void PriceThatIsNotANumberSavesNothing()
 		{
 			Form list;
-			var edit = Adjustment(out list);
+			var edit = Adjustment(out list, out _);
 			Get<TextBox>(edit, "tb_cgj2").Text = "abc";
 			Click(edit, "bt_save");
 
 			Assert.Equal(2, messages.Count);
 			Assert.Equal(0L, Sql("select count(*) from tjd"));
-			Assert.Equal(10m, Sql("select 成本价 from product where 编码='A100'"));
+			Assert.Equal(30m, Sql("select sum(成本价) from product"));
 		}
 	}
 }

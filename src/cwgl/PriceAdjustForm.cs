@@ -190,8 +190,8 @@ namespace lag.torberex.cwgl
             da = new SqlDataAdapter(strselect,conn);
             try
             {
-                da.Fill(ds,"tjd");
                 dg.DataSource=null;
+                da.Fill(ds,"tjd");
                 dg.DataSource= ds.Tables["tjd"];
             }
             catch(Exception en4)
@@ -216,8 +216,8 @@ namespace lag.torberex.cwgl
                 da.SelectCommand.Parameters.Clear();
                 da.SelectCommand.Parameters.AddRange(queryParams);
                 try{
-                    da.Fill(ds,"tjd");
                     dg.DataSource=null;
+                    da.Fill(ds,"tjd");
                     dg.DataSource =ds.Tables["tjd"];
                 }
                 catch(Exception em)

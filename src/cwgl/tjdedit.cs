@@ -292,8 +292,8 @@ namespace lag.torberex.cwgl
             strselect="select a.编码,a.品名,a.类别,a.款式,a.颜色,a.尺码,a.供应商,a.成本价 as 原采购价,sum(b.库存数量) as 库存数量 from product a,productstock b   where a.编码 like '%'+@bm+'%' and a.编码=b.产品编码 group by  a.编码,a.品名,a.类别,a.款式,a.颜色,a.尺码,a.供应商,a.成本价 ";
             da=new SqlDataAdapter(strselect,conn);
             da.SelectCommand.Parameters.AddWithValue("@bm",tb_bm.Text);
-            da.Fill(ds,"table");
             dg.DataSource=null;
+            da.Fill(ds,"table");
             dg.DataSource= ds.Tables["table"];
             bm=this.BindingContext[ds.Tables["table"]];
             bm.PositionChanged +=new EventHandler(bm_PositionChanged);
