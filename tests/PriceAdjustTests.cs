@@ -60,6 +60,16 @@ namespace lag.torberex.Tests
 			Assert.Empty(messages);
 		}
 
+		[Fact]
+		public void LoadWithoutTheDatabaseShowsTheErrorAndShowAllRecovers()
+		{
+			Sql("insert into tjd(编码,原采购价,现采购价,库存数量,调价盈亏,日期) values ('A100',10,12,40,80,'2026-12-05')");
+			var list = Offline(() => Menu("商品调价"));
+			Assert.Single(messages);
+			Click(list, "button1");
+			Assert.Equal(new[] { "A100" }, Codes(list));
+		}
+
 		/// <summary>
 		/// Opens 调价单 from 商品调价 on an empty tjd, finds nothing, then both products (A100's stock
 		/// rows sum to 40, B200 has 7) and clicks the second one; gives its code.
@@ -90,7 +100,7 @@ namespace lag.torberex.Tests
 			string code;
 			var edit = Adjustment(out list, out code);
 			Get<TextBox>(edit, "tb_cgj2").Text = "12.5";
-			Assert.Equal(code == "A100" ? "100" : "-52.5", Get<TextBox>(edit, "tb_tjyk").Text);
+			Assert.Equal(code == "A100" ? "100.00" : "-52.50", Get<TextBox>(edit, "tb_tjyk").Text);
 			Click(edit, "bt_save");
 
 			Assert.Equal(new[] { "调价单已成功提交。" }, messages);

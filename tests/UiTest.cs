@@ -97,6 +97,15 @@ namespace lag.torberex.Tests
 			}
 		}
 
+		/// <summary>Runs a step while the database can't be reached: the connection string names a closed port.</summary>
+		protected static T Offline<T>(Func<T> step)
+		{
+			string good = Fm_main.DSource;
+			Fm_main.DSource = good.Replace(",1433", ",1");
+			try { return step(); }
+			finally { Fm_main.DSource = good; }
+		}
+
 		/// <summary>Runs SQL on the database through the stand-in, values as @p0, @p1, ...; returns the first value.</summary>
 		protected static object Sql(string sql, params object[] values)
 		{

@@ -193,12 +193,12 @@ namespace lag.torberex.cwgl
                 dg.DataSource=null;
                 da.Fill(ds,"tjd");
                 dg.DataSource= ds.Tables["tjd"];
+                bm=this.BindingContext[ds.Tables["tjd"]];
             }
             catch(Exception en4)
             {
                 MessageBox.Show(en4.Message);
             }
-            bm=this.BindingContext[ds.Tables["tjd"]];
         }
 
         private void bt_find_Click(object sender, System.EventArgs e)
@@ -219,12 +219,12 @@ namespace lag.torberex.cwgl
                     dg.DataSource=null;
                     da.Fill(ds,"tjd");
                     dg.DataSource =ds.Tables["tjd"];
+                    bm=this.BindingContext[ds.Tables["tjd"]];
                 }
                 catch(Exception em)
                 {
                     MessageBox.Show(em.Message);
                 }
-                bm=this.BindingContext[ds.Tables["tjd"]];
              
             }
         }

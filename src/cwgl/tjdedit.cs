@@ -331,7 +331,7 @@ namespace lag.torberex.cwgl
 
         private void tb_bm_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            if(e.KeyCode.ToString()=="Enter")
+            if(e.KeyCode==Keys.Enter)
                 bt_ser.Focus();
         }
 
@@ -341,7 +341,7 @@ namespace lag.torberex.cwgl
             {
                 // Gain or loss is the price change times stock, e.g. (12.5 - 10) * 40 = 100. Text
                 // that does not parse, such as an empty box, shows the error instead.
-                tb_tjyk.Text=((float.Parse(tb_cgj2.Text) - float.Parse(tb_cgj1.Text))*(float.Parse(tb_kc.Text))).ToString();
+                tb_tjyk.Text=((decimal.Parse(tb_cgj2.Text) - decimal.Parse(tb_cgj1.Text))*(decimal.Parse(tb_kc.Text))).ToString();
             }
             catch(Exception en4)
             {
@@ -378,13 +378,16 @@ namespace lag.torberex.cwgl
                     conn.Open();
                 comm.ExecuteNonQuery();
                 MessageBox.Show("调价单已成功提交。");
-                conn.Close();
                 comm.CommandText="";
 
             }
             catch(Exception en5)
             {
                 MessageBox.Show(en5.Message);
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 	}
