@@ -38,6 +38,14 @@ namespace lag.torberex.Tests
 			Click(picker, "btenter");
 		}
 
+		/// <summary>Clicks the header of a grid's column, which sorts the grid by it.</summary>
+		static void SortBy(DataGrid dg, int column)
+		{
+			Pump();
+			var cell = dg.GetCellBounds(0, column);
+			Raise(dg, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y - 5, 0));
+		}
+
 		/// <summary>A sale S1 (2 x A100 at 15, 1 x B200 at 30) and a purchase P1 (5 x A100 at 8), both in the given state.</summary>
 		static void SeedBills(string state)
 		{
@@ -64,6 +72,44 @@ namespace lag.torberex.Tests
 			Click(list, "btref");
 			Assert.Equal(new[] { "S2", "S3" }, Numbers(list).OrderBy(n => n));
 			Assert.Empty(messages);
+		}
+
+		[Fact]
+		public void ListWithoutTheDatabaseShowsTheErrorAndRecovers()
+		{
+			SeedBills("未记帐");
+			BillListForm list = null;
+			Offline(() =>
+			{
+				list = (BillListForm)Menu("销售单据");
+				Click(list, "btedit");
+				Get<ComboBox>(list, "cbstate").SelectedIndex = 1;
+			});
+			Assert.Equal(2, messages.Count);
+			Click(list, "btref");
+			Get<ComboBox>(list, "cbstate").SelectedIndex = 0;
+			Pump();
+			Assert.Equal(new[] { "S1" }, Numbers(list));
+		}
+
+		[Fact]
+		public void ButtonsTakeTheBillSelectedInASortedList()
+		{
+			Sql("insert into SellMaster(单据号,日期,单据状态) values ('S2','2026-12-02','未记帐'), ('S1','2026-12-01','未记帐')");
+			var list = (BillListForm)Menu("销售单据");
+			SortBy(Get<DataGrid>(list, "dg"), 1);
+			Assert.Equal("S1", Get<TextBox>(Open(list, "btlook"), "tb_单据号").Text);
+			main.ActiveMdiChild.Close();
+			Assert.Equal("S1", Get<TextBox>(Open(list, "btedit"), "tb_单据号").Text);
+			main.ActiveMdiChild.Close();
+			Click(list, "btjz");
+			Assert.Equal("已记帐", Sql("select 单据状态 from SellMaster where 单据号='S1'"));
+
+			Sql("insert into SellMaster(单据号,日期,单据状态) values ('S0','2026-12-03','未记帐')");
+			Click(list, "btref");
+			SortBy(Get<DataGrid>(list, "dg"), 1);
+			Click(list, "btdel");
+			Assert.Equal("S1 S2", Sql("select string_agg(单据号,' ' order by 单据号) from SellMaster"));
 		}
 
 		[Fact]
@@ -213,6 +259,18 @@ namespace lag.torberex.Tests
 			Pick(entry, "ZZ", Ok);
 			Assert.Single(Lines(entry).Rows);
 			Assert.Equal(new[] { "没有找到编码含有“ZZ”的商品。" }, messages);
+
+			Sql("insert into product(编码,品名) values ('A050','袜子')");
+			Pick(entry, "", f =>
+			{
+				var dg = Get<DataGrid>(f, "dg");
+				SortBy(dg, 1);
+				Raise(dg, "OnClick");
+			});
+			Assert.Equal("A050", Lines(entry).Rows[1]["产品编码"]);
+			Offline(() => Pick(entry, "A1", Ok));
+			Assert.Equal(2, Lines(entry).Rows.Count);
+			Assert.Equal(3, messages.Count);
 		}
 
 		[Fact]

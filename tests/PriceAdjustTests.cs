@@ -64,7 +64,8 @@ namespace lag.torberex.Tests
 		public void LoadWithoutTheDatabaseShowsTheErrorAndShowAllRecovers()
 		{
 			Sql("insert into tjd(编码,原采购价,现采购价,库存数量,调价盈亏,日期) values ('A100',10,12,40,80,'2026-12-05')");
-			var list = Offline(() => Menu("商品调价"));
+			Form list = null;
+			Offline(() => list = Menu("商品调价"));
 			Assert.Single(messages);
 			Click(list, "button1");
 			Assert.Equal(new[] { "A100" }, Codes(list));

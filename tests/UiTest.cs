@@ -37,16 +37,27 @@ namespace lag.torberex.Tests
 			Pump();
 		}
 
+		static FieldInfo MessageText(Form f)
+		{
+			return f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+		}
+
+		/// <summary>
+		/// Message boxes go first; a dialog is answered only in a tick with none, as a user can't
+		/// reach a dialog that is still loading behind a message box.
+		/// </summary>
 		void Watch(object sender, EventArgs e)
 		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-				if (f.Modal && f.Visible && seen.Add(f))
+			bool box = false;
+			foreach (Form f in Application.OpenForms.Cast<Form>().OrderBy(f => MessageText(f) == null).ToList())
+				if (f.Modal && f.Visible && !box && seen.Add(f))
 				{
-					var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+					var text = MessageText(f);
 					if (text != null)
 					{
 						messages.Add((string)text.GetValue(f));
 						f.DialogResult = DialogResult.OK;
+						box = true;
 					}
 					else if (answers.Count > 0)
 						answers.Dequeue()(f);
@@ -82,9 +93,9 @@ namespace lag.torberex.Tests
 		}
 
 		/// <summary>Raises a control's event as the mouse would, e.g. "OnDoubleClick".</summary>
-		protected static void Raise(Control c, string method)
+		protected static void Raise(Control c, string method, EventArgs args = null)
 		{
-			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { args ?? EventArgs.Empty });
 			Pump();
 		}
 
@@ -98,11 +109,11 @@ namespace lag.torberex.Tests
 		}
 
 		/// <summary>Runs a step while the database can't be reached: the connection string names a closed port.</summary>
-		protected static T Offline<T>(Func<T> step)
+		protected static void Offline(Action step)
 		{
 			string good = Fm_main.DSource;
 			Fm_main.DSource = good.Replace(",1433", ",1");
-			try { return step(); }
+			try { step(); }
 			finally { Fm_main.DSource = good; }
 		}
 

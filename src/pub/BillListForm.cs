@@ -220,6 +220,7 @@ namespace lag.torberex.pub
 			sqlcommand="select * from "+strtable+" where 单据状态='"+cbstate.SelectedItem+"'";
 			sqlconn=new SqlConnection(Fm_main.DSource);
 			da=new SqlDataAdapter(sqlcommand,sqlconn);
+			Data.Tables.Add("Master");
 			try
 			{
 				da.Fill(Data,"Master");
@@ -244,6 +245,7 @@ namespace lag.torberex.pub
 				// binds to the new table. bm has to be fetched again for it.
 				Data.Tables["Master"].Clear();
 				Data.Tables.Remove("Master");
+				Data.Tables.Add("Master");
 				sqlcommand="select * from "+strtable+" where 单据状态='"+cbstate.SelectedItem+"'";	//整个select语句
 				SqlConnection conn=new SqlConnection(Fm_main.DSource);
 				da=new SqlDataAdapter(sqlcommand,conn);
@@ -341,7 +343,7 @@ namespace lag.torberex.pub
 			{
 				// Column 9 of a SellMaster row and column 10 of a PurchaseMaster row hold the
 				// state. These indexes depend on the column order that select * returns.
-				str=Data.Tables["Master"].Rows[bm.Position][9].ToString().Trim();
+				str=Data.Tables["Master"].DefaultView[bm.Position][9].ToString().Trim();
 				bool b=false;
 				if(str=="未记帐")
 				{
@@ -354,7 +356,7 @@ namespace lag.torberex.pub
 					if(!b)
 					{
 						// Column 0 holds the bill id and must parse as an int.
-						lag.torberex.xsgl.SalesEntryForm fx=new lag.torberex.xsgl.SalesEntryForm(int.Parse(Data.Tables["Master"].Rows[bm.Position][0].ToString()),"new");
+						lag.torberex.xsgl.SalesEntryForm fx=new lag.torberex.xsgl.SalesEntryForm(int.Parse(Data.Tables["Master"].DefaultView[bm.Position][0].ToString()),"new");
 						fx.Name="xslredit";
 						fx.MdiParent=this.ParentForm;
 						fx.Show();	
@@ -366,7 +368,7 @@ namespace lag.torberex.pub
 			if(strtable=="PurchaseMaster")	//采购进货记录
 			{
 				
-				str=Data.Tables["Master"].Rows[bm.Position][10].ToString().Trim();
+				str=Data.Tables["Master"].DefaultView[bm.Position][10].ToString().Trim();
 				if(str=="未记帐")
 				{
 					bool b=false;
@@ -378,7 +380,7 @@ namespace lag.torberex.pub
 						}
 					if(!b)
 					{
-						lag.torberex.cggl.PurchaseEntryForm fx=new lag.torberex.cggl.PurchaseEntryForm(int.Parse(Data.Tables["Master"].Rows[bm.Position][0].ToString()),"new");
+						lag.torberex.cggl.PurchaseEntryForm fx=new lag.torberex.cggl.PurchaseEntryForm(int.Parse(Data.Tables["Master"].DefaultView[bm.Position][0].ToString()),"new");
 						fx.Name="cglredit";
 						fx.MdiParent=this.ParentForm;
 						fx.tddate.Value=System.DateTime.Today;
@@ -401,6 +403,7 @@ namespace lag.torberex.pub
 		{
 			Data.Tables["Master"].Clear();
 			Data.Tables.Remove("Master");
+			Data.Tables.Add("Master");
 			sqlcommand="select * from "+strtable+" where 单据状态='"+cbstate.SelectedItem+"'";
 			SqlConnection conn=new SqlConnection(Fm_main.DSource);
 			da=new SqlDataAdapter(sqlcommand,conn);
@@ -433,7 +436,7 @@ namespace lag.torberex.pub
 				if(!b)
 				{
 					lag.torberex.xsgl.SalesEntryForm fx=new lag.torberex.xsgl.SalesEntryForm
-						(int.Parse(Data.Tables["Master"].Rows[bm.Position][0].ToString()),"view");
+						(int.Parse(Data.Tables["Master"].DefaultView[bm.Position][0].ToString()),"view");
 					fx.Name="xslradd";
 					fx.MdiParent=this.ParentForm;
 					fx.tddate.Value=System.DateTime.Today;
@@ -452,7 +455,7 @@ namespace lag.torberex.pub
 				if(!b)
 				{
 					lag.torberex.cggl.PurchaseEntryForm fx=new lag.torberex.cggl.PurchaseEntryForm
-						(int.Parse(Data.Tables["Master"].Rows[bm.Position][0].ToString()),"view");
+						(int.Parse(Data.Tables["Master"].DefaultView[bm.Position][0].ToString()),"view");
 					fx.Name="cglradd";
 					fx.MdiParent=this.ParentForm;
 					fx.tddate.Value=System.DateTime.Today;
@@ -475,7 +478,7 @@ namespace lag.torberex.pub
 				sqlcomm.CommandType=System.Data.CommandType.StoredProcedure;
 				sqlcomm.Parameters.Add(new SqlParameter("@djid",System.Data.SqlDbType.Int,8));
 				// The selected bill's id from column 0 goes to the procedure as @djid.
-				sqlcomm.Parameters[0].Value=Data.Tables["Master"].Rows[bm.Position][0];
+				sqlcomm.Parameters[0].Value=Data.Tables["Master"].DefaultView[bm.Position][0];
 				try
 				{
 					// The shared connection is opened only if it is closed, and is closed after
@@ -483,12 +486,15 @@ namespace lag.torberex.pub
 					if(sqlconn.State.ToString()=="Closed")
 						sqlconn.Open();
 					sqlcomm.ExecuteNonQuery();
-					sqlconn.Close();
 					sqlcomm.CommandText="";
 				}
 				catch(System.Exception err)
 				{
 					MessageBox.Show(err.Message);
+				}
+				finally
+				{
+					sqlconn.Close();
 				}
 				//记帐后刷新datagird
 
@@ -515,18 +521,21 @@ namespace lag.torberex.pub
 				sqlcomm.CommandText="pro_delpurchase";
 			sqlcomm.CommandType=System.Data.CommandType.StoredProcedure;
 			sqlcomm.Parameters.Add(new SqlParameter("@djid",System.Data.SqlDbType.Int,8));
-			sqlcomm.Parameters[0].Value=Data.Tables["Master"].Rows[bm.Position][0];
+			sqlcomm.Parameters[0].Value=Data.Tables["Master"].DefaultView[bm.Position][0];
 			try
 			{
 				if(sqlconn.State.ToString()=="Closed")
 					sqlconn.Open();
 				sqlcomm.ExecuteNonQuery();
-				sqlconn.Close();
 				sqlcomm.CommandText="";
 			}
 			catch(System.Exception err)
 			{
 				MessageBox.Show(err.Message);
+			}
+			finally
+			{
+				sqlconn.Close();
 			}
 			//删除后刷新datagird
 			btref_Click(sender,e);

@@ -171,6 +171,7 @@ namespace lag.torberex.pub
 			this.daproduct.SelectCommand.CommandText=this.daproduct.SelectCommand.CommandText+" where 编码 like @code";
 			this.daproduct.SelectCommand.Parameters.AddWithValue("@code","%"+strid+"%");
 			ds=new System.Data.DataSet();
+			ds.Tables.Add("product");
 			try
 			{
 				daproduct.Fill(ds,"product");
@@ -194,7 +195,7 @@ namespace lag.torberex.pub
 		{
 			if(bmbook.Position!=-1)
 			{
-				dr=ds.Tables["product"].Rows[bmbook.Position];
+				dr=ds.Tables["product"].DefaultView[bmbook.Position].Row;
 				// "cggl" fills the purchase form's dr and "xsgl" the sales form's. Any other value
 				// sets only SelectedRow.
 				if(strtype=="cggl")
