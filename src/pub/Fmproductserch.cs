@@ -216,14 +216,14 @@ namespace lag.torberex.pub
 
 		private void dg_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			// Enter (13) moves focus to OK, which is the accept button.
-			if (e.KeyValue == 13)
+			// Enter moves focus to OK, which is the accept button.
+			if (e.KeyCode == Keys.Enter)
 				btenter.Focus();	
 		}
 
 		private void Fmproductserch_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			if (e.KeyValue == 13)
+			if (e.KeyCode == Keys.Enter)
 				btenter.Focus();	
 		}
 
