@@ -203,9 +203,8 @@ namespace lag.torberex.cwgl
 
         private void bt_find_Click(object sender, System.EventArgs e)
         {
-            DialogResult dr= new DialogResult();
             lag.torberex.cwgl.FilterForm tj=new lag.torberex.cwgl.FilterForm(this);
-            dr= tj.ShowDialog();
+            DialogResult dr= tj.ShowDialog();
             if(dr== DialogResult.OK)
             {
                 // Fill adds rows to an existing table, so the old result is cleared first to keep
@@ -243,7 +242,6 @@ namespace lag.torberex.cwgl
 
         private void bt_add_Click(object sender, System.EventArgs e)
         {
-            bool m=false;
             // Any open adjustment entry window is closed first, so each click starts a fresh,
             // empty one under the same MDI parent.
             foreach (Form f in this.ParentForm.MdiChildren)
@@ -251,17 +249,13 @@ namespace lag.torberex.cwgl
                 if (f.Name=="tjdedit")
                     {
                         f.Close();
-                        m = false;
                     }
             }
            
-             if( m==false)
-                {
-                    tjdedit tje = new tjdedit();
+            tjdedit tje = new tjdedit();
 
-                    tje.MdiParent = this.MdiParent;
-                tje.Show();
-                }
+            tje.MdiParent = this.MdiParent;
+            tje.Show();
         }
 	}
 }

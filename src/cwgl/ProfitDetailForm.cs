@@ -240,7 +240,6 @@ namespace lag.torberex.cwgl
 		}
 		private void datafill()
 		{
-			strsqlend="";
 			// Gives select, columns, prices, the sums and filter from strwhere, then group by the
 			// columns and prices.
 			strsqlend=strselect+strsum+strwhere+strgroup+","+strsum;

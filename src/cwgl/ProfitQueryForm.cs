@@ -264,8 +264,7 @@ namespace lag.torberex.cwgl
 			// The leading comma lets this text follow the detail form's price columns, between its
 			// select list and its group-by.
 			strwhere=" ,sum(数量) as 数量,sum(毛利) as 毛利 from ml where ";
-			DateTime datetimein=new DateTime();//用来保存获取的系统时间
-			datetimein=DateTime.Now;
+			DateTime datetimein=DateTime.Now;//用来保存获取的系统时间
 			int intday=datetimein.Day;
 			// Defaults the start date to the first of the current month: on the 17th,
 			// AddDays(1-17) steps back 16 days.
@@ -275,27 +274,22 @@ namespace lag.torberex.cwgl
 		private void button1_Click(object sender, System.EventArgs e)
 		{
 			brwhere();
-			bool blna=false;
 			// Closes any detail window already open, so the new query replaces it.
 			foreach(Form  f in this.ParentForm.MdiChildren)
 			{
 				if (f.Name=="ProfitDetailForm")
 				{
 					f.Close();
-					blna=false;
 				}
 			}
-			if (!blna)
-			{
-				ProfitDetailForm  mpj = new ProfitDetailForm();
-				mpj.StrWhere=strwhere;
-				mpj.QueryParams=sqlparams;
-				mpj.MdiParent= this.MdiParent;
-				mpj.Show();
-				// This form closes after handing off, so brwhere appends to the Load prefix only
-				// once per opening.
-				this.Close();
-			}
+			ProfitDetailForm  mpj = new ProfitDetailForm();
+			mpj.StrWhere=strwhere;
+			mpj.QueryParams=sqlparams;
+			mpj.MdiParent= this.MdiParent;
+			mpj.Show();
+			// This form closes after handing off, so brwhere appends to the Load prefix only
+			// once per opening.
+			this.Close();
 		}
 
 		private void button2_Click(object sender, System.EventArgs e)
