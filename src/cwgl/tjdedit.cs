@@ -374,7 +374,7 @@ namespace lag.torberex.cwgl
             
             try
             {
-                if(conn.State.ToString()=="Closed")
+                if(conn.State==ConnectionState.Closed)
                     conn.Open();
                 comm.ExecuteNonQuery();
                 MessageBox.Show("调价单已成功提交。");

@@ -483,7 +483,7 @@ namespace lag.torberex.pub
 				{
 					// The shared connection is opened only if it is closed, and is closed after
 					// the call.
-					if(sqlconn.State.ToString()=="Closed")
+					if(sqlconn.State==System.Data.ConnectionState.Closed)
 						sqlconn.Open();
 					sqlcomm.ExecuteNonQuery();
 					sqlcomm.CommandText="";
@@ -524,7 +524,7 @@ namespace lag.torberex.pub
 			sqlcomm.Parameters[0].Value=Data.Tables["Master"].DefaultView[bm.Position][0];
 			try
 			{
-				if(sqlconn.State.ToString()=="Closed")
+				if(sqlconn.State==System.Data.ConnectionState.Closed)
 					sqlconn.Open();
 				sqlcomm.ExecuteNonQuery();
 				sqlcomm.CommandText="";
