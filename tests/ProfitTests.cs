@@ -34,13 +34,13 @@ namespace lag.torberex.Tests
 			var detail = Query("0");
 			Assert.Equal(3, Rows(detail).Length);
 
-			foreach (var box in new[] { "bt_rq2", "bt_djh2", "bt_bz2" })
+			foreach (var box in new[] { "cb_rq", "cb_djh", "cb_bz" })
 				Get<CheckBox>(detail, box).Checked = false;
 			Assert.False(Get<Button>(detail, "bt_rq").Enabled);
 			Click(detail, "bt_bm");
 			Assert.Equal(new[] { "A100 10.00 15.00 5 25.00", "B200 20.00 30.00 1 10.00" }, Rows(detail));
 
-			Get<CheckBox>(detail, "bt_djh2").Checked = true;
+			Get<CheckBox>(detail, "cb_djh").Checked = true;
 			Click(detail, "bt_djh");
 			Assert.Equal("单据号", ((DataView)Get<DataGrid>(detail, "dg").DataSource).Table.Columns[0].ColumnName);
 			Assert.Equal(new[] { "S1 A100 10.00 15.00 2 10.00", "S1 B200 20.00 30.00 1 10.00", "S2 A100 10.00 15.00 3 15.00" }, Rows(detail));

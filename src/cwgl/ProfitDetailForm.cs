@@ -15,10 +15,10 @@ namespace lag.torberex.cwgl
 		private System.Windows.Forms.Button bt_djh;
 		private System.Windows.Forms.Button bt_bm;
 		private System.Windows.Forms.Button bt_bz;
-		private System.Windows.Forms.CheckBox bt_rq2;
-		private System.Windows.Forms.CheckBox bt_djh2;
-		private System.Windows.Forms.CheckBox bt_bm2;
-		private System.Windows.Forms.CheckBox bt_bz2;
+		private System.Windows.Forms.CheckBox cb_rq;
+		private System.Windows.Forms.CheckBox cb_djh;
+		private System.Windows.Forms.CheckBox cb_bm;
+		private System.Windows.Forms.CheckBox cb_bz;
 		private System.Windows.Forms.DataGrid dg;
 		SqlConnection conn = new SqlConnection();
 		string strselect;
@@ -88,10 +88,10 @@ namespace lag.torberex.cwgl
             bt_djh = new Button();
             bt_bm = new Button();
             bt_bz = new Button();
-            bt_rq2 = new CheckBox();
-            bt_djh2 = new CheckBox();
-            bt_bm2 = new CheckBox();
-            bt_bz2 = new CheckBox();
+            cb_rq = new CheckBox();
+            cb_djh = new CheckBox();
+            cb_bm = new CheckBox();
+            cb_bz = new CheckBox();
             dg = new DataGrid();
             ((System.ComponentModel.ISupportInitialize)(dg)).BeginInit();
             SuspendLayout();
@@ -128,41 +128,41 @@ namespace lag.torberex.cwgl
             bt_bz.Text = "备注";
             bt_bz.Click += new System.EventHandler(bt_bz_Click);
             // 
-            // bt_rq2
+            // cb_rq
             // 
-            bt_rq2.Location = new System.Drawing.Point(24, 48);
-            bt_rq2.Name = "bt_rq2";
-            bt_rq2.Size = new System.Drawing.Size(64, 24);
-            bt_rq2.TabIndex = 4;
-            bt_rq2.Text = "日期";
-            bt_rq2.CheckedChanged += new System.EventHandler(bt_rq2_CheckedChanged);
+            cb_rq.Location = new System.Drawing.Point(24, 48);
+            cb_rq.Name = "cb_rq";
+            cb_rq.Size = new System.Drawing.Size(64, 24);
+            cb_rq.TabIndex = 4;
+            cb_rq.Text = "日期";
+            cb_rq.CheckedChanged += new System.EventHandler(cb_rq_CheckedChanged);
             // 
-            // bt_djh2
+            // cb_djh
             // 
-            bt_djh2.Location = new System.Drawing.Point(112, 48);
-            bt_djh2.Name = "bt_djh2";
-            bt_djh2.Size = new System.Drawing.Size(72, 24);
-            bt_djh2.TabIndex = 5;
-            bt_djh2.Text = "单据号";
-            bt_djh2.CheckedChanged += new System.EventHandler(bt_djh2_CheckedChanged);
+            cb_djh.Location = new System.Drawing.Point(112, 48);
+            cb_djh.Name = "cb_djh";
+            cb_djh.Size = new System.Drawing.Size(72, 24);
+            cb_djh.TabIndex = 5;
+            cb_djh.Text = "单据号";
+            cb_djh.CheckedChanged += new System.EventHandler(cb_djh_CheckedChanged);
             // 
-            // bt_bm2
+            // cb_bm
             // 
-            bt_bm2.Location = new System.Drawing.Point(208, 48);
-            bt_bm2.Name = "bt_bm2";
-            bt_bm2.Size = new System.Drawing.Size(88, 24);
-            bt_bm2.TabIndex = 6;
-            bt_bm2.Text = "产品编码";
-            bt_bm2.CheckedChanged += new System.EventHandler(bt_bm2_CheckedChanged);
+            cb_bm.Location = new System.Drawing.Point(208, 48);
+            cb_bm.Name = "cb_bm";
+            cb_bm.Size = new System.Drawing.Size(88, 24);
+            cb_bm.TabIndex = 6;
+            cb_bm.Text = "产品编码";
+            cb_bm.CheckedChanged += new System.EventHandler(cb_bm_CheckedChanged);
             // 
-            // bt_bz2
+            // cb_bz
             // 
-            bt_bz2.Location = new System.Drawing.Point(312, 48);
-            bt_bz2.Name = "bt_bz2";
-            bt_bz2.Size = new System.Drawing.Size(56, 24);
-            bt_bz2.TabIndex = 7;
-            bt_bz2.Text = "备注";
-            bt_bz2.CheckedChanged += new System.EventHandler(bt_bz2_CheckedChanged);
+            cb_bz.Location = new System.Drawing.Point(312, 48);
+            cb_bz.Name = "cb_bz";
+            cb_bz.Size = new System.Drawing.Size(56, 24);
+            cb_bz.TabIndex = 7;
+            cb_bz.Text = "备注";
+            cb_bz.CheckedChanged += new System.EventHandler(cb_bz_CheckedChanged);
             // 
             // dg
             // 
@@ -181,10 +181,10 @@ namespace lag.torberex.cwgl
             AutoScaleBaseSize = new System.Drawing.Size(6, 14);
             ClientSize = new System.Drawing.Size(800, 494);
             Controls.Add(dg);
-            Controls.Add(bt_bz2);
-            Controls.Add(bt_bm2);
-            Controls.Add(bt_djh2);
-            Controls.Add(bt_rq2);
+            Controls.Add(cb_bz);
+            Controls.Add(cb_bm);
+            Controls.Add(cb_djh);
+            Controls.Add(cb_rq);
             Controls.Add(bt_bz);
             Controls.Add(bt_bm);
             Controls.Add(bt_djh);
@@ -233,10 +233,10 @@ namespace lag.torberex.cwgl
 		}
 		private void cbcheck()
 		{
-			bt_rq2.Checked=true;
-			bt_bm2.Checked=true;
-			bt_djh2.Checked=true;
-			bt_bz2.Checked=true;
+			cb_rq.Checked=true;
+			cb_bm.Checked=true;
+			cb_djh.Checked=true;
+			cb_bz.Checked=true;
 		}
 		private void datafill()
 		{
@@ -260,34 +260,34 @@ namespace lag.torberex.cwgl
 		/// Unticking disables the column's order button, so a dropped column can never be moved
 		/// first. Ticking alone does not re-query; the grid changes on the next order click.
 		/// </summary>
-		private void bt_rq2_CheckedChanged(object sender, System.EventArgs e)
+		private void cb_rq_CheckedChanged(object sender, System.EventArgs e)
 		{
-			if(bt_rq2.Checked==true)
+			if(cb_rq.Checked==true)
 				bt_rq.Enabled=true;
 			else
 				bt_rq.Enabled=false;
 
 		}
 
-		private void bt_djh2_CheckedChanged(object sender, System.EventArgs e)
+		private void cb_djh_CheckedChanged(object sender, System.EventArgs e)
 		{
-			if(bt_djh2.Checked==true)
+			if(cb_djh.Checked==true)
 				bt_djh.Enabled=true;
 			else
 				bt_djh.Enabled=false;
 		}
 
-		private void bt_bm2_CheckedChanged(object sender, System.EventArgs e)
+		private void cb_bm_CheckedChanged(object sender, System.EventArgs e)
 		{
-			if(bt_bm2.Checked==true)
+			if(cb_bm.Checked==true)
 				bt_bm.Enabled=true;
 			else
 				bt_bm.Enabled=false;
 		}
 
-		private void bt_bz2_CheckedChanged(object sender, System.EventArgs e)
+		private void cb_bz_CheckedChanged(object sender, System.EventArgs e)
 		{
-			if(bt_bz2.Checked==true)
+			if(cb_bz.Checked==true)
 				bt_bz.Enabled=true;
 			else
 				bt_bz.Enabled=false;
@@ -299,24 +299,24 @@ namespace lag.torberex.cwgl
 		{
 			strselect="select ";
 			strgroup="group by ";
-			if(bt_rq2.Checked==true)
+			if(cb_rq.Checked==true)
 			{
 				strselect=strselect+strrq;
 				// The first column is added without a comma; this relies on its box being ticked,
 				// which holds whenever this button is enabled.
 				strgroup=strgroup+strrq2;
 			}
-			if(bt_djh2.Checked==true)
+			if(cb_djh.Checked==true)
 			{
 				strselect=strselect+strdjh;
 				strgroup=strgroup+","+strdjh2;
 			}
-			if(bt_bm2.Checked==true)
+			if(cb_bm.Checked==true)
 			{
 				strselect=strselect+strbm;
 				strgroup=strgroup+","+strbm2;
 			}
-			if(bt_bz2.Checked==true)
+			if(cb_bz.Checked==true)
 			{
 				strselect=strselect+strbz;
 				strgroup=strgroup+","+strbz2;
@@ -338,22 +338,22 @@ namespace lag.torberex.cwgl
 		{
 			strselect="select ";
 			strgroup="group by ";
-			if(bt_djh2.Checked==true)
+			if(cb_djh.Checked==true)
 			{
 				strselect=strselect+strdjh;
 				strgroup=strgroup+strdjh2;
 			}
-			if(bt_rq2.Checked==true)
+			if(cb_rq.Checked==true)
 			{
 				strselect=strselect+strrq;
 				strgroup=strgroup+","+strrq2;
 			}
-			if(bt_bm2.Checked==true)
+			if(cb_bm.Checked==true)
 			{
 				strselect=strselect+strbm;
 				strgroup=strgroup+","+strbm2;
 			}
-			if(bt_bz2.Checked==true)
+			if(cb_bz.Checked==true)
 			{
 				strselect=strselect+strbz;
 				strgroup=strgroup+","+strbz2;
@@ -373,22 +373,22 @@ namespace lag.torberex.cwgl
 		{
 			strselect="select ";
 			strgroup="group by ";
-			if(bt_bm2.Checked==true)
+			if(cb_bm.Checked==true)
 			{
 				strselect=strselect+strbm;
 				strgroup=strgroup+strbm2;
 			}
-			if(bt_djh2.Checked==true)
+			if(cb_djh.Checked==true)
 			{
 				strselect=strselect+strdjh;
 				strgroup=strgroup+","+strdjh2;
 			}
-			if(bt_rq2.Checked==true)
+			if(cb_rq.Checked==true)
 			{
 				strselect=strselect+strrq;
 				strgroup=strgroup+","+strrq2;
 			}
-			if(bt_bz2.Checked==true)
+			if(cb_bz.Checked==true)
 			{
 				strselect=strselect+strbz;
 				strgroup=strgroup+","+strbz2;
@@ -408,22 +408,22 @@ namespace lag.torberex.cwgl
 		{
 			strselect="select ";
 			strgroup="group by ";
-			if(bt_bz2.Checked==true)
+			if(cb_bz.Checked==true)
 			{
 				strselect=strselect+strbz;
 				strgroup=strgroup+strbz2;
 			}
-			if(bt_bm2.Checked==true)
+			if(cb_bm.Checked==true)
 			{
 				strselect=strselect+strbm;
 				strgroup=strgroup+","+strbm2;
 			}
-			if(bt_djh2.Checked==true)
+			if(cb_djh.Checked==true)
 			{
 				strselect=strselect+strdjh;
 				strgroup=strgroup+","+strdjh2;
 			}
-			if(bt_rq2.Checked==true)
+			if(cb_rq.Checked==true)
 			{
 				strselect=strselect+strrq;
 				strgroup=strgroup+","+strrq2;
