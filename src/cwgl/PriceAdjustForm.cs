@@ -195,9 +195,9 @@ namespace lag.torberex.cwgl
                 dg.DataSource= ds.Tables["tjd"];
                 bm=this.BindingContext[ds.Tables["tjd"]];
             }
-            catch(Exception en4)
+            catch(Exception err)
             {
-                MessageBox.Show(en4.Message);
+                MessageBox.Show(err.Message);
             }
         }
 
@@ -220,9 +220,9 @@ namespace lag.torberex.cwgl
                     dg.DataSource =ds.Tables["tjd"];
                     bm=this.BindingContext[ds.Tables["tjd"]];
                 }
-                catch(Exception em)
+                catch(Exception err)
                 {
-                    MessageBox.Show(em.Message);
+                    MessageBox.Show(err.Message);
                 }
              
             }

@@ -343,9 +343,9 @@ namespace lag.torberex.cwgl
                 // that does not parse, such as an empty box, shows the error instead.
                 tb_tjyk.Text=((decimal.Parse(tb_cgj2.Text) - decimal.Parse(tb_cgj1.Text))*(decimal.Parse(tb_kc.Text))).ToString();
             }
-            catch(Exception en4)
+            catch(Exception err)
             {
-                MessageBox.Show(en4.Message);
+                MessageBox.Show(err.Message);
             }
 
         }
@@ -381,9 +381,9 @@ namespace lag.torberex.cwgl
                 comm.CommandText="";
 
             }
-            catch(Exception en5)
+            catch(Exception err)
             {
-                MessageBox.Show(en5.Message);
+                MessageBox.Show(err.Message);
             }
             finally
             {
